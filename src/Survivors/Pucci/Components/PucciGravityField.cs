@@ -1,0 +1,74 @@
+using RoR2;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace JJBAMod.Survivors.Pucci.Components
+{
+    // C-Moon's gravity. For eight seconds, enemies nearby are hauled down if airborne, slowed, and
+    // damaged once a second. Stays with the body. Refreshing resets the duration.
+    public class PucciGravityField : MonoBehaviour
+    {
+        CharacterBody body;
+        float remaining;
+        float tick;
+
+        public static void Begin(CharacterBody body)
+        {
+            var field = body.GetComponent<PucciGravityField>()
+                ?? body.gameObject.AddComponent<PucciGravityField>();
+            field.body = body;
+            field.remaining = 8f;
+        }
+
+        void FixedUpdate()
+        {
+            if (!NetworkServer.active || !body) return;
+            remaining -= Time.fixedDeltaTime;
+            if (remaining <= 0f)
+            {
+                Destroy(this);
+                return;
+            }
+            tick -= Time.fixedDeltaTime;
+            bool damageTick = tick <= 0f;
+            if (damageTick) tick = 1f;
+            foreach (var hurt in PucciPowers.EnemiesWithin(body, 25f))
+            {
+                if (hurt.characterMotor)
+                {
+                    // Airborne victims are hauled down. Grounded ones are only slowed, or the field
+                    // would pin them to whatever surface they stood on.
+                    if (!hurt.characterMotor.isGrounded)
+                        hurt.characterMotor.velocity = new Vector3(
+                            hurt.characterMotor.velocity.x * 0.5f, -45f,
+                            hurt.characterMotor.velocity.z * 0.5f);
+                }
+                else if (hurt.rigidbody) hurt.rigidbody.velocity = new Vector3(
+                    hurt.rigidbody.velocity.x * 0.5f, -45f,
+                    hurt.rigidbody.velocity.z * 0.5f);
+                if (damageTick)
+                {
+                    hurt.AddTimedBuff(RoR2Content.Buffs.Slow80, 1.1f);
+                    hurt.healthComponent.TakeDamage(new DamageInfo
+                    {
+                        attacker = body.gameObject,
+                        inflictor = body.gameObject,
+                        damage = 2.5f * body.damage,
+                        crit = body.RollCrit(),
+                        position = hurt.corePosition,
+                        force = Vector3.down * 800f,
+                        procCoefficient = 0.5f,
+                        damageType = DamageTypeCombo.GenericSpecial,
+                    });
+                }
+            }
+            // The pulse is visible to everyone nearby.
+            if (damageTick && PucciFX.cMoonPulse) EffectManager.SpawnEffect(
+                PucciFX.cMoonPulse, new EffectData
+                {
+                    origin = body.footPosition,
+                    scale = 25f,
+                }, true);
+        }
+    }
+}
