@@ -203,7 +203,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                 body.master.teamIndex = team;
             if (body.teamComponent)
                 body.teamComponent.teamIndex = team;
-            foreach (CharacterAI.BaseAI ai in body.master ? body.master.GetComponents<CharacterAI.BaseAI>() : new CharacterAI.BaseAI[0])
+            foreach (RoR2.CharacterAI.BaseAI ai in body.master ? body.master.GetComponents<RoR2.CharacterAI.BaseAI>() : new RoR2.CharacterAI.BaseAI[0])
             {
                 ai.currentEnemy.Reset();
                 ai.ForceAcquireNearestEnemyIfNoCurrentEnemy();
