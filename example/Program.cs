@@ -19,28 +19,22 @@ namespace JJBAPucci.Example
             BepInEx.Logging.Logger.onLog += (level, source, data) => Console.WriteLine("[" + level + ":" + source + "] " + data);
             Debug.onLog += line => Console.WriteLine("[Unity] " + line);
 
-            string dll = Path.Combine(AppContext.BaseDirectory, "JJBAPucci.dll");
-            Chainloader.LoadPlugins(dll, Path.Combine(AppContext.BaseDirectory, "BepInEx", "config"));
-            GameHost.LoadContent();
-            CharacterBody pucci = GameHost.StartRun("TeltelixPucciBody");
+            Load(Path.Combine(AppContext.BaseDirectory, "BepInEx", "config"));
+            CharacterBody pucci = Start();
             if (!pucci)
             {
                 Console.WriteLine("Pucci is not a survivor here; nothing to play.");
                 return;
             }
-            EngineHost.Step();
             Console.WriteLine("Pucci spawned: " + Language.GetString(pucci.baseNameToken) + " on " + Run.instance.sceneDef.cachedName);
             ShowChat();
 
             string line;
             while ((line = Console.ReadLine()) != null)
             {
-                string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0 || words[0].StartsWith("#"))
-                    continue;
                 try
                 {
-                    Play(words);
+                    Play(line);
                 }
                 catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
                 {
@@ -50,7 +44,29 @@ namespace JJBAPucci.Example
             }
         }
 
-        private static void Play(string[] words)
+        // The host's part: BepInEx loads the plugins out of the DLL's folder, then the game loads their content.
+        public static void Load(string configDirectory)
+        {
+            Chainloader.LoadPlugins(Path.Combine(AppContext.BaseDirectory, "JJBAPucci.dll"), configDirectory);
+            GameHost.LoadContent();
+        }
+
+        // A run as Pucci on a first stage, once his spawn is over.
+        public static CharacterBody Start()
+        {
+            monsters.Clear();
+            GameHost.StartRun("TeltelixPucciBody");
+            EngineHost.Run(1f);
+            return GameHost.player.GetBody();
+        }
+
+        public static CharacterBody Play(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            return words.Length == 0 || words[0].StartsWith("#") ? null : Play(words);
+        }
+
+        private static CharacterBody Play(string[] words)
         {
             CharacterBody pucci = GameHost.player.GetBody();
             switch (words[0])
@@ -58,10 +74,11 @@ namespace JJBAPucci.Example
                 case "enemy":
                 case "boss":
                     monsters.Add(GameHost.SpawnMonster(Point(words), words[0] == "boss"));
-                    break;
+                    return monsters[monsters.Count - 1];
                 case "aim":
-                    Vector3 to = Point(words) + Vector3.up * (pucci.corePosition.y);
+                    Vector3 to = Point(words) + Vector3.up * pucci.corePosition.y;
                     pucci.inputBank.aimDirection = (to - pucci.corePosition).normalized;
+                    pucci.GetComponent<CharacterDirection>().forward = new Vector3(to.x - pucci.footPosition.x, 0f, to.z - pucci.footPosition.z).normalized;
                     break;
                 case "move":
                     pucci.inputBank.moveVector = Vector3.ClampMagnitude(Point(words), 1f);
@@ -87,6 +104,7 @@ namespace JJBAPucci.Example
                 default:
                     throw new ArgumentException(words[0]);
             }
+            return null;
         }
 
         private static Vector3 Point(string[] words)

@@ -5,88 +5,55 @@ using System.Runtime.CompilerServices;
 using RoR2;
 using UnityEngine;
 
-namespace R2API
+namespace R2API;
+
+public static class PrefabAPI
 {
-    public static class PrefabAPI
+    public static GameObject InstantiateClone(GameObject g, string nameToSet, bool registerNetwork) =>
+        UnityEngine.Object.InstantiatePrefab(g, nameToSet);
+}
+
+public static class DamageAPI
+{
+    public enum ModdedDamageType { }
+
+    static int reserved;
+    static readonly ConditionalWeakTable<DamageInfo, HashSet<ModdedDamageType>> carried = new();
+
+    public static ModdedDamageType ReserveDamageType() => (ModdedDamageType)reserved++;
+
+    public static bool HasModdedDamageType(this DamageInfo damageInfo, ModdedDamageType type) =>
+        damageInfo != null && carried.TryGetValue(damageInfo, out var types) && types.Contains(type);
+
+    public class ModdedDamageTypeHolderComponent : MonoBehaviour
     {
-        public static GameObject InstantiateClone(GameObject g, string nameToSet, bool registerNetwork = true) => UnityEngine.Object.InstantiatePrefab(g, nameToSet);
-    }
+        // Replaced on Add: prefab copies share no additions.
+        ModdedDamageType[] types = new ModdedDamageType[0];
 
-    public static class DamageAPI
-    {
-        public enum ModdedDamageType
-        {
-        }
+        public void Add(ModdedDamageType type) => types = new List<ModdedDamageType>(types) { type }.ToArray();
 
-        static int reserved;
-        static readonly ConditionalWeakTable<DamageInfo, HashSet<ModdedDamageType>> carried = new ConditionalWeakTable<DamageInfo, HashSet<ModdedDamageType>>();
-
-        public static ModdedDamageType ReserveDamageType() => (ModdedDamageType)reserved++;
-
-        public static void AddModdedDamageType(this DamageInfo damageInfo, ModdedDamageType type) => carried.GetOrCreateValue(damageInfo).Add(type);
-
-        public static bool HasModdedDamageType(this DamageInfo damageInfo, ModdedDamageType type) =>
-            damageInfo != null && carried.TryGetValue(damageInfo, out var types) && types.Contains(type);
-
-        public class ModdedDamageTypeHolderComponent : MonoBehaviour
-        {
-            // Replaced on Add: prefab copies share no additions.
-            ModdedDamageType[] types = new ModdedDamageType[0];
-
-            public void Add(ModdedDamageType type) => types = new List<ModdedDamageType>(types) { type }.ToArray();
-
-            internal void CopyTo(DamageInfo damageInfo)
-            {
-                foreach (ModdedDamageType type in types) damageInfo.AddModdedDamageType(type);
-            }
-        }
-    }
-
-    public static class RecalculateStatsAPI
-    {
-        public delegate void StatHookEventHandler(CharacterBody sender, StatHookEventArgs args);
-
-        public static event StatHookEventHandler GetStatCoefficients;
-
-        public class StatHookEventArgs
-        {
-            public float damageMultAdd, moveSpeedMultAdd, attackSpeedMultAdd, cooldownMultAdd;
-        }
-
-        internal static StatHookEventArgs Collect(CharacterBody body)
-        {
-            var args = new StatHookEventArgs();
-            GetStatCoefficients?.Invoke(body, args);
-            return args;
-        }
-    }
-
-    public static class LanguageAPI
-    {
-        public static void Add(string key, string value) => Language.overlay[key] = value;
+        internal void CopyTo(DamageInfo damageInfo) => carried.GetOrCreateValue(damageInfo).UnionWith(types);
     }
 }
 
-namespace R2API.Utils
+public static class RecalculateStatsAPI
 {
-    public enum CompatibilityLevel
+    public static event Action<CharacterBody, StatHookEventArgs> GetStatCoefficients;
+
+    public class StatHookEventArgs
     {
-        NoNeedForSync,
-        EveryoneMustHaveMod
+        public float damageMultAdd, moveSpeedMultAdd, attackSpeedMultAdd, cooldownMultAdd;
     }
 
-    public enum VersionStrictness
+    internal static StatHookEventArgs Collect(CharacterBody body)
     {
-        DifferentModVersionsAreOk,
-        EveryoneNeedSameModVersion
+        var args = new StatHookEventArgs();
+        GetStatCoefficients?.Invoke(body, args);
+        return args;
     }
+}
 
-    // No network here: it only marks the plugin.
-    [AttributeUsage(AttributeTargets.Class)]
-    public class NetworkCompatibility : Attribute
-    {
-        public NetworkCompatibility(CompatibilityLevel compatibility, VersionStrictness versionStrictness)
-        {
-        }
-    }
+public static class LanguageAPI
+{
+    public static void Add(string key, string value) => Language.overlay[key] = value;
 }

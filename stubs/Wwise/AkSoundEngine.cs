@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
-public enum AKRESULT
-{
-    AK_Success = 1,
-    AK_Fail = 2
-}
+public enum AKRESULT { AK_Success = 1, AK_Fail }
 
-public class AkGameObj : MonoBehaviour
-{
-}
+public class AkGameObj : MonoBehaviour { }
 
 public static class AkSoundEngine
 {
-    static readonly HashSet<string> banks = new HashSet<string>();
+    static readonly HashSet<string> banks = new();
     static uint played;
 
     public static IReadOnlyCollection<string> loadedBanks => banks;
@@ -24,7 +18,8 @@ public static class AkSoundEngine
     public static AKRESULT LoadBank(string name, out uint bankID)
     {
         bankID = 0;
-        if (Path.GetExtension(name) == ".bnk" && !File.Exists(name)) return AKRESULT.AK_Fail;
+        if (Path.GetExtension(name) == ".bnk" && !File.Exists(name))
+            return AKRESULT.AK_Fail;
         banks.Add(Path.GetFileName(name));
         bankID = (uint)banks.Count;
         return AKRESULT.AK_Success;

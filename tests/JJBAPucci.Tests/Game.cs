@@ -1,11 +1,10 @@
-// Test helper: boots the plugins as the example does (BepInEx's chainloader, then the game's content), starts
-// runs as Pucci and plays inputs, as a player would.
-using BepInEx.Bootstrap;
+// Test helper: plays the game through the example, the host's part, as its commands do.
 using JJBAMod.Modules.Stands;
 using JJBAMod.Survivors.Pucci.Components;
 using RoR2;
 using UnityEngine;
 using Xunit;
+using Program = JJBAPucci.Example.Program;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -26,50 +25,32 @@ namespace JJBAPucci.Tests
             {
                 loaded = true;
                 BepInEx.Logging.Logger.onLog += (level, source, data) => Log.Add(level + ": " + data);
-                Chainloader.LoadPlugins(Path.Combine(AppContext.BaseDirectory, "JJBAPucci.dll"), ConfigDirectory);
-                GameHost.LoadContent();
+                Program.Load(ConfigDirectory);
             }
             Time.timeScale = 1f;
-            GameHost.StartRun("TeltelixPucciBody");
-            EngineHost.Run(1f);
+            Program.Start();
             for (int i = 0; i < stand; i++)
                 SwitchStand();
             return Pucci;
         }
 
-        // The development switch, as the host's player presses it.
+        // The development switch, turned on in the config and pressed by the host.
         public static void SwitchStand()
         {
             PucciEvolution.devSwitchEnabled.Value = true;
-            Input.Press(KeyCode.F8);
-            EngineHost.Step();
+            Program.Play("key F8");
             PucciEvolution.devSwitchEnabled.Value = false;
             EngineHost.Step();
         }
 
-        public static CharacterBody Monster(float x, float z, bool boss = false) => GameHost.SpawnMonster(new Vector3(x, 0f, z), boss);
+        public static CharacterBody Monster(float x, float z, bool boss = false) =>
+            Program.Play(FormattableString.Invariant($"{(boss ? "boss" : "enemy")} {x} {z}"));
 
-        public static void Aim(float x, float z)
-        {
-            CharacterBody pucci = Pucci;
-            pucci.inputBank.aimDirection = (new Vector3(x, pucci.corePosition.y, z) - pucci.corePosition).normalized;
-            pucci.GetComponent<CharacterDirection>().forward = new Vector3(x, 0f, z).normalized;
-        }
+        public static void Aim(float x, float z) => Program.Play(FormattableString.Invariant($"aim {x} {z}"));
 
         public static void Press(string skill, float wait = 0f)
         {
-            InputBankTest input = Pucci.inputBank;
-            switch (skill)
-            {
-                case "primary": input.skill1.down = true; break;
-                case "secondary": input.skill2.down = true; break;
-                case "utility": input.skill3.down = true; break;
-                case "special": input.skill4.down = true; break;
-                case "standspecial": Input.Press(ExtraSkillSlot.standSpecialKey); break;
-                case "ultimate": Input.Press(ExtraSkillSlot.ultimateKey); break;
-            }
-            EngineHost.Step();
-            input.skill1.down = input.skill2.down = input.skill3.down = input.skill4.down = false;
+            Program.Play("press " + skill);
             EngineHost.Run(wait);
         }
 
