@@ -159,7 +159,8 @@ namespace JJBAPucci.Example
                 Console.WriteLine(string.Format(System.Globalization.CultureInfo.InvariantCulture,
                     "monster {0}{1}: team {2}  health {3:0.#}/{4:0.#}{5}  buffs: {6}", i + 1, monster.isChampion ? " (boss)" : "",
                     monster.teamComponent.teamIndex, monster.healthComponent.health, monster.healthComponent.fullHealth,
-                    monster.healthComponent.alive ? "" : " dead", Buffs(monster)));
+                    monster.healthComponent.alive ? "" : " dead", Buffs(monster))
+                    + (EntityStateMachine.FindByCustomName(monster.gameObject, "Body").state is EntityStates.StunState ? "  stunned" : ""));
             }
         }
 

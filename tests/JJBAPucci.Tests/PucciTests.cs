@@ -148,6 +148,7 @@ namespace JJBAPucci.Tests
             Aim(12f, 0f);
             Press("utility", 0.5f);
             Assert.Equal(24f, pucci.footPosition.x, 0);
+            Assert.NotEmpty(Object.FindObjectsOfType<PucciFX.Streak>());
             Assert.Equal(4f * 2.2f * pucci.damage, Lost(along), 2);
             Assert.Equal(0f, Lost(aside));
         }
@@ -244,6 +245,8 @@ namespace JJBAPucci.Tests
             CharacterBody outside = Monster(30f, 0f);
             Press("ultimate", 0.6f);
             Assert.NotNull(pucci.GetComponent<PucciGravityVisual>());
+            Assert.Equal(2, Object.FindObjectsOfType<LineRenderer>().Length);
+            Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), particles => particles.name == "Rain" && particles.isPlaying);
             EngineHost.Run(8.5f);
             Assert.Equal(8f * 2.5f * pucci.damage, Lost(inside), 0);
             Assert.Equal(0f, Lost(outside));
@@ -258,7 +261,7 @@ namespace JJBAPucci.Tests
             EngineHost.Run(1f);
             Press("ultimate", 4f);
             Assert.True(Time.timeScale > 1f);
-            Assert.NotNull(Object.FindObjectOfType<PucciUniverseReset>());
+            Assert.Contains(Object.FindObjectsOfType<MeshRenderer>(), sky => sky.sharedMaterial.mainTexture?.name == "PucciUniverseSky");
             EngineHost.Run(4.5f);
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains(Run.instance.sceneDef, Run.instance.startingSceneGroup.sceneEntries.Select(entry => entry.sceneDef));
