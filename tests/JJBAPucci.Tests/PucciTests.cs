@@ -290,6 +290,7 @@ namespace JJBAPucci.Tests
             Assert.Equal("Gravity", Language.GetString(extra.skill.skillDef.skillNameToken));
 
             Assert.IsType<PucciCutscene>(EntityStateMachine.FindByCustomName(pucci.gameObject, "Body").state);
+            Assert.Contains("C-MOON", GUI.drawnThisFrame);
             Assert.True(near.HasBuff(RoR2Content.Buffs.Nullified));
             Assert.False(far.HasBuff(RoR2Content.Buffs.Nullified));
             EngineHost.Run((121f + 91f) / 30f);
