@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using R2API;
 using RoR2;
 using UnityEngine;
 
@@ -13,9 +12,7 @@ namespace JJBAMod.Modules
         // An empty effect prefab: spawned through the EffectManager, gone after its duration.
         public static GameObject NewEffect(string name, float duration, string sound = null)
         {
-            var temp = new GameObject(name);
-            var effect = PrefabAPI.InstantiateClone(temp, name, false);
-            Object.DestroyImmediate(temp);
+            var effect = Prefabs.NewPrefab(name);
             var component = effect.AddComponent<EffectComponent>();
             component.applyScale = true;
             component.soundName = sound;

@@ -17,24 +17,19 @@ namespace JJBAMod.Modules.Stands
             if (!self)
                 return null;
             Ray aim = self.inputBank ? self.inputBank.GetAimRay() : new Ray(self.corePosition, transform.forward);
-            TeamIndex team = self.teamComponent ? self.teamComponent.teamIndex : TeamIndex.None;
-            HurtBox best = null;
-            float bestDistance = maxTrackingDistance * maxTrackingDistance;
-            foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
+            BullseyeSearch search = new BullseyeSearch
             {
-                HurtBox box = body ? body.mainHurtBox : null;
-                if (!box || body == self || !body.healthComponent || !body.healthComponent.alive
-                    || (body.teamComponent && body.teamComponent.teamIndex == team))
-                    continue;
-                Vector3 offset = box.transform.position - aim.origin;
-                float distance = offset.sqrMagnitude;
-                if (distance <= bestDistance && Vector3.Dot(offset, aim.direction) >= 0f)
-                {
-                    best = box;
-                    bestDistance = distance;
-                }
-            }
-            return best;
+                teamMaskFilter = TeamMask.GetEnemyTeams(self.teamComponent ? self.teamComponent.teamIndex : TeamIndex.None),
+                searchOrigin = aim.origin,
+                searchDirection = aim.direction,
+                maxDistanceFilter = maxTrackingDistance,
+                maxAngleFilter = 90f,
+                sortMode = BullseyeSearch.SortMode.Distance
+            };
+            search.RefreshCandidates();
+            foreach (HurtBox box in search.GetResults())
+                return box;
+            return null;
         }
     }
 }
