@@ -94,7 +94,7 @@ public static class Chat
 
     public static IReadOnlyList<string> readOnlyLog => log;
 
-    public static void SendBroadcastChat(SimpleChatMessage message) => AddMessage(Language.GetString(message.baseToken));
+    public static void SendBroadcastChat(SimpleChatMessage message) => AddMessage(message.baseToken);
 
     public static void AddMessage(string message) => log.Add(Language.GetString(message));
 }
