@@ -34,7 +34,7 @@ public class DamageInfo
 {
     public GameObject attacker, inflictor;
     public float damage, procCoefficient = 1f;
-    public bool crit;
+    public bool crit, rejected;
     public Vector3 position, force;
     public DamageTypeCombo damageType;
     public DamageColorIndex damageColorIndex;
@@ -91,7 +91,8 @@ public class HealthComponent : MonoBehaviour
     public void TakeDamage(DamageInfo damageInfo)
     {
         CharacterBody b = body;
-        if (!alive || (b && b.HasBuff(RoR2Content.Buffs.HiddenInvincibility)))
+        damageInfo.rejected = b && b.HasBuff(RoR2Content.Buffs.HiddenInvincibility);
+        if (!alive || damageInfo.rejected)
             return;
         health = Mathf.Max(0f, health - damageInfo.damage * (damageInfo.crit ? 2f : 1f) * 100f / (100f + Mathf.Max(0f, b ? b.baseArmor : 0f)));
         if (damageInfo.force != Vector3.zero)

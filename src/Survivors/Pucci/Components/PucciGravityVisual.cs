@@ -115,14 +115,11 @@ namespace JJBAMod.Survivors.Pucci.Components
             }
             float effect = Mathf.Clamp01(age / 0.4f) * Mathf.Clamp01((remaining + 0.5f) / 0.5f);
             // Wind the particles out once the effect clock runs down, so the field fizzles rather than
-            // being cut off mid-shower.
-            if (remaining <= 0f)
-            {
-                var emission = rain.emission;
-                emission.enabled = false;
-                emission = dust.emission;
-                emission.enabled = false;
-            }
+            // being cut off mid-shower; a recast winds them back in.
+            var emission = rain.emission;
+            emission.enabled = remaining > 0f;
+            emission = dust.emission;
+            emission.enabled = remaining > 0f;
             Vector3 center = body.footPosition;
             holder.transform.position = center;
 

@@ -68,14 +68,24 @@ namespace JJBAMod.Modules.Stands
 
         void OnDestroy()
         {
+            DestroyModel();
             if (StandObject)
                 Destroy(StandObject);
         }
 
+        // The model goes with the copies of its materials that StandColor made.
+        void DestroyModel()
+        {
+            if (!model)
+                return;
+            foreach (Renderer r in model.GetComponentsInChildren<Renderer>())
+                Destroy(r.sharedMaterial);
+            Destroy(model);
+        }
+
         public void SetStandModel(GameObject prefab)
         {
-            if (model)
-                Destroy(model);
+            DestroyModel();
             model = null;
             if (!prefab)
                 return;

@@ -186,7 +186,12 @@ namespace JJBAMod.Survivors.Pucci
             if (col) col.radius = 0.8f;
 
             ProjectileSimple simple = rockProjectilePrefab.GetComponent<ProjectileSimple>();
-            if (simple) simple.desiredForwardSpeed = 70f;
+            if (simple)
+            {
+                simple.desiredForwardSpeed = 70f;
+                // Outlives the explosion's own timer, so a rock that hits nothing still bursts.
+                simple.lifetime = exp.lifetime + 1f;
+            }
 
             ProjectileController pc = rockProjectilePrefab.GetComponent<ProjectileController>();
             GameObject sphereGhost = LegacyResourcesAPI.Load<GameObject>("Prefabs/ProjectileGhosts/GrandparentMiniBoulderGhost");

@@ -157,8 +157,8 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                 if (!FriendlyFireManager.ShouldDirectHitProceed(health, team))
                     continue;
 
-                // Every stroke is its own hit — each one lands and procs.
-                for (int k = 0; k < 4; k++)
+                // Every stroke is its own hit — each one that lands procs, until the target falls.
+                for (int k = 0; k < 4 && health.alive; k++)
                 {
                     DamageInfo info = new DamageInfo
                     {
@@ -172,6 +172,8 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                         damageColorIndex = DamageColorIndex.Default
                     };
                     health.TakeDamage(info);
+                    if (info.rejected)
+                        break;
                     GlobalEventManager.instance.OnHitEnemy(info, health.gameObject);
                     GlobalEventManager.instance.OnHitAll(info, health.gameObject);
                 }
