@@ -51,9 +51,9 @@ namespace JJBAMod.Survivors.Pucci
                 standPunchHitSoundEvents[i] = Content.CreateAndAddNetworkSoundEventDef(PucciSounds.standPunchHits[i]);
             }
 
-            pucciPunchHitSoundEvent = Content.CreateAndAddNetworkSoundEventDef("Play_bandit2_m2_impact");
+            pucciPunchHitSoundEvent = Content.CreateAndAddNetworkSoundEventDef(PucciSounds.pucciPunchHit);
 
-            discHitSoundEvent = Content.CreateAndAddNetworkSoundEventDef("Play_JJBA_KnifeHit");
+            discHitSoundEvent = Content.CreateAndAddNetworkSoundEventDef(PucciSounds.discHit);
 
             // Stand models (per-tier).
             System.String[] modelNames = new[] { "mdlWhiteSnake", "mdlCMoon", "mdlMadeInHeaven" };
@@ -136,7 +136,7 @@ namespace JJBAMod.Survivors.Pucci
 
             ProjectileSimple simple = discProjectilePrefab.GetComponent<ProjectileSimple>();
             if (!simple) simple = discProjectilePrefab.AddComponent<ProjectileSimple>();
-            simple.desiredForwardSpeed = 90f;
+            simple.desiredForwardSpeed = PucciStaticValues.discSpeed;
             simple.updateAfterFiring = true;
             simple.lifetime = 1.5f;
 
@@ -172,7 +172,7 @@ namespace JJBAMod.Survivors.Pucci
             UnityEngine.Object.DestroyImmediate(rockProjectilePrefab.GetComponent<ProjectileSingleTargetImpact>());
 
             ProjectileImpactExplosion exp = rockProjectilePrefab.AddComponent<ProjectileImpactExplosion>();
-            exp.blastRadius = 6f;
+            exp.blastRadius = PucciStaticValues.rockBlastRadius;
             exp.blastDamageCoefficient = 1f;
             exp.blastProcCoefficient = 1f;
             exp.destroyOnEnemy = true;
@@ -188,7 +188,7 @@ namespace JJBAMod.Survivors.Pucci
             ProjectileSimple simple = rockProjectilePrefab.GetComponent<ProjectileSimple>();
             if (simple)
             {
-                simple.desiredForwardSpeed = 70f;
+                simple.desiredForwardSpeed = PucciStaticValues.rockSpeed;
                 // Outlives the explosion's own timer, so a rock that hits nothing still bursts.
                 simple.lifetime = exp.lifetime + 1f;
             }

@@ -170,7 +170,7 @@ namespace JJBAMod.Survivors.Pucci
             // the universe can reset
             bodyPrefab.AddComponent<PucciEvolution>();
             bodyPrefab.AddComponent<PucciAcceleration>();
-            bodyPrefab.AddComponent<StandTracker>().maxTrackingDistance = 15f;
+            bodyPrefab.AddComponent<StandTracker>().maxTrackingDistance = PucciStaticValues.punchLockOnRange;
 
             foreach (GameObject body in new[] { bodyPrefab, displayPrefab })
             {
@@ -260,7 +260,7 @@ namespace JJBAMod.Survivors.Pucci
                 isCombatSkill = true,
                 forceSprintDuringState = true,
             });
-            standDash.standCost = 18f;
+            standDash.standCost = PucciStaticValues.dashStandCost;
             Skills.AddUtilitySkills(bodyPrefab, standDash);
 
             // Special: RUSH
@@ -283,7 +283,7 @@ namespace JJBAMod.Survivors.Pucci
                 isCombatSkill = true,
                 cancelSprintingOnActivation = true
             });
-            rushSkill.standCost = 30f;
+            rushSkill.standCost = PucciStaticValues.rushStandCost;
             Skills.AddSpecialSkills(bodyPrefab, rushSkill);
 
             // stand specials, each with its ultimate
@@ -301,7 +301,7 @@ namespace JJBAMod.Survivors.Pucci
                     activationStateMachineName = "Weapon2",
                     interruptPriority = InterruptPriority.Skill,
 
-                    baseRechargeInterval = 10f,
+                    baseRechargeInterval = PucciStaticValues.standSpecialCooldown,
                     baseMaxStock = 1,
 
                     fullRestockOnAssign = true,
@@ -310,7 +310,7 @@ namespace JJBAMod.Survivors.Pucci
                     cancelSprintingOnActivation = true
                 };
                 StandSkillDef standSpecialDef = CreateSkillDef<StandSkillDef>(sInfo);
-                standSpecialDef.standCost = 25f;
+                standSpecialDef.standCost = PucciStaticValues.standSpecialCost;
                 if (j == 2)
                 {
                     standSpecialDef.standCost = 1f;
@@ -334,7 +334,7 @@ namespace JJBAMod.Survivors.Pucci
                         activationStateMachineName = "Weapon2",
                         interruptPriority = InterruptPriority.Skill,
 
-                        baseRechargeInterval = 30f,
+                        baseRechargeInterval = PucciStaticValues.ultimateCooldown,
                         baseMaxStock = 1,
 
                         fullRestockOnAssign = true,
@@ -356,7 +356,7 @@ namespace JJBAMod.Survivors.Pucci
                         activationStateMachineName = "Weapon2",
                         interruptPriority = InterruptPriority.Skill,
 
-                        baseRechargeInterval = 30f,
+                        baseRechargeInterval = PucciStaticValues.ultimateCooldown,
                         baseMaxStock = 1,
 
                         fullRestockOnAssign = true,
@@ -365,7 +365,7 @@ namespace JJBAMod.Survivors.Pucci
                         cancelSprintingOnActivation = true
                     });
                 }
-                ult.standCost = 40f;
+                ult.standCost = PucciStaticValues.ultimateStandCost;
                 ultimateDefs[j] = ult;
             }
 

@@ -61,7 +61,7 @@ namespace JJBAMod.Survivors.Pucci.Components
         // Server only; the level is clamped to three stacks.
         public static void ServerSetLevel(CharacterBody body, int level)
         {
-            body.SetBuffCount(PucciAssets.accelerationBuff.buffIndex, Mathf.Clamp(level, 0, 3));
+            body.SetBuffCount(PucciAssets.accelerationBuff.buffIndex, Mathf.Clamp(level, 0, PucciStaticValues.accelerationMaxLevel));
         }
 
         float tickTimer;
@@ -72,7 +72,7 @@ namespace JJBAMod.Survivors.Pucci.Components
             int level = Level;
             if (level <= 0) return;
             var evolution = GetComponent<PucciEvolution>();
-            float cost = 5f * level * Time.fixedDeltaTime;
+            float cost = PucciStaticValues.accelerationDrainPerLevel * level * Time.fixedDeltaTime;
             // Short or empty stand ends the field. Leaving Made in Heaven ends it too.
             if (!standUser || standUser.IsBroken || standUser.Gauge <= cost
                 || (evolution && evolution.Stage < PucciEvolution.MaxStage))
@@ -87,9 +87,9 @@ namespace JJBAMod.Survivors.Pucci.Components
             tickTimer -= Time.fixedDeltaTime;
             if (tickTimer > 0f) return;
             tickTimer = 0.5f;
-            var slow = level >= 3 ? RoR2Content.Buffs.Slow80 : level == 2 ? RoR2Content.Buffs.Slow60
+            var slow = level >= PucciStaticValues.accelerationMaxLevel ? RoR2Content.Buffs.Slow80 : level == 2 ? RoR2Content.Buffs.Slow60
                 : RoR2Content.Buffs.Slow50;
-            foreach (var enemy in PucciPowers.EnemiesWithin(body, 80f))
+            foreach (var enemy in PucciPowers.EnemiesWithin(body, PucciStaticValues.accelerationRadius))
                 enemy.AddTimedBuff(slow, 1f);
         }
     }

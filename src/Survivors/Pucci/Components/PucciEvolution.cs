@@ -83,13 +83,13 @@ namespace JJBAMod.Survivors.Pucci.Components
             var progress = GetProgress();
             if (!progress) return;
             int clears = Run.instance.stageClearCount;
-            int stage = Mathf.Min(clears / 3, MaxStage);
-            progress.souls = clears % 3;
+            int stage = Mathf.Min(clears / PucciStaticValues.stagesPerEvolution, MaxStage);
+            progress.souls = clears % PucciStaticValues.stagesPerEvolution;
             if (stage > progress.stage)
             {
                 progress.stage = stage;
                 Chat.SendBroadcastChat(new Chat.SimpleChatMessage {
-                    baseToken = "TELTELIX_PUCCI_"
+                    baseToken = PucciSurvivor.PUCCI_PREFIX
                     + (progress.stage == 1 ? "EVOLVE_CMOON" : "EVOLVE_MIH"),
                 });
             }
@@ -172,11 +172,11 @@ namespace JJBAMod.Survivors.Pucci.Components
             int stage = sender.GetBuffCount(PucciAssets.stageBuff);
             if (stage > 0)
             {
-                args.damageMultAdd += 0.20f * stage;
+                args.damageMultAdd += PucciStaticValues.damagePerStage * stage;
                 if (stage >= MaxStage)
                 {
-                    args.moveSpeedMultAdd += 0.3f;
-                    args.attackSpeedMultAdd += 0.2f;
+                    args.moveSpeedMultAdd += PucciStaticValues.madeInHeavenMoveSpeed;
+                    args.attackSpeedMultAdd += PucciStaticValues.madeInHeavenAttackSpeed;
                 }
             }
 
@@ -184,9 +184,9 @@ namespace JJBAMod.Survivors.Pucci.Components
             int acceleration = sender.GetBuffCount(PucciAssets.accelerationBuff);
             if (acceleration > 0)
             {
-                args.moveSpeedMultAdd += 0.40f * acceleration;
-                args.attackSpeedMultAdd += 0.30f * acceleration;
-                args.cooldownMultAdd -= 0.15f * acceleration;
+                args.moveSpeedMultAdd += PucciStaticValues.accelerationMoveSpeedPerLevel * acceleration;
+                args.attackSpeedMultAdd += PucciStaticValues.accelerationAttackSpeedPerLevel * acceleration;
+                args.cooldownMultAdd -= PucciStaticValues.accelerationCooldownPerLevel * acceleration;
             }
         }
 
@@ -197,18 +197,18 @@ namespace JJBAMod.Survivors.Pucci.Components
                     && report.damageInfo.procCoefficient > 0f
                     && report.attackerBody.GetBuffCount(PucciAssets.accelerationBuff) > 0
                     && report.attackerBody.GetComponent<StandUser>() is var standUser && standUser)
-                standUser.Restore(2.5f * report.damageInfo.procCoefficient);
+                standUser.Restore(PucciStaticValues.accelerationRestorePerHit * report.damageInfo.procCoefficient);
 
             if (!report.victimBody || !report.attackerBody
                 || !DamageAPI.HasModdedDamageType(report.damageInfo, PucciAssets.discDamageType)) return;
             // Discs cripple and weaken at every stage.
-            report.victimBody.AddTimedBuff(RoR2Content.Buffs.Cripple, 4f);
-            report.victimBody.AddTimedBuff(RoR2Content.Buffs.Weak, 4f);
+            report.victimBody.AddTimedBuff(RoR2Content.Buffs.Cripple, PucciStaticValues.discStealDuration);
+            report.victimBody.AddTimedBuff(RoR2Content.Buffs.Weak, PucciStaticValues.discStealDuration);
 
             // From C-Moon on, disc hits also launch the victim upward.
             if (report.attackerBody.GetBuffCount(PucciAssets.stageBuff) >= 1
                 && report.victim && report.victim.alive)
-                report.victim.TakeDamageForce(Vector3.up * 2500f, true, true);
+                report.victim.TakeDamageForce(Vector3.up * PucciStaticValues.cMoonLaunchForce, true, true);
         }
         #endregion
 

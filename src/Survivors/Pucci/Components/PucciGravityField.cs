@@ -17,7 +17,7 @@ namespace JJBAMod.Survivors.Pucci.Components
             var field = body.GetComponent<PucciGravityField>()
                 ?? body.gameObject.AddComponent<PucciGravityField>();
             field.body = body;
-            field.remaining = 8f;
+            field.remaining = PucciStaticValues.gravityDuration;
         }
 
         void FixedUpdate()
@@ -32,7 +32,7 @@ namespace JJBAMod.Survivors.Pucci.Components
             tick -= Time.fixedDeltaTime;
             bool damageTick = tick <= 0f;
             if (damageTick) tick = 1f;
-            foreach (var hurt in PucciPowers.EnemiesWithin(body, 25f))
+            foreach (var hurt in PucciPowers.EnemiesWithin(body, PucciStaticValues.gravityRadius))
             {
                 if (hurt.characterMotor)
                 {
@@ -40,11 +40,11 @@ namespace JJBAMod.Survivors.Pucci.Components
                     // would pin them to whatever surface they stood on.
                     if (!hurt.characterMotor.isGrounded)
                         hurt.characterMotor.velocity = new Vector3(
-                            hurt.characterMotor.velocity.x * 0.5f, -45f,
+                            hurt.characterMotor.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
                             hurt.characterMotor.velocity.z * 0.5f);
                 }
                 else if (hurt.rigidbody) hurt.rigidbody.velocity = new Vector3(
-                    hurt.rigidbody.velocity.x * 0.5f, -45f,
+                    hurt.rigidbody.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
                     hurt.rigidbody.velocity.z * 0.5f);
                 if (damageTick)
                 {
@@ -53,7 +53,7 @@ namespace JJBAMod.Survivors.Pucci.Components
                     {
                         attacker = body.gameObject,
                         inflictor = body.gameObject,
-                        damage = 2.5f * body.damage,
+                        damage = PucciStaticValues.gravityDamageCoefficientPerSecond * body.damage,
                         crit = body.RollCrit(),
                         position = hurt.corePosition,
                         force = Vector3.down * 800f,
@@ -67,7 +67,7 @@ namespace JJBAMod.Survivors.Pucci.Components
                 PucciFX.cMoonPulse, new EffectData
                 {
                     origin = body.footPosition,
-                    scale = 25f,
+                    scale = PucciStaticValues.gravityRadius,
                 }, true);
         }
     }

@@ -35,7 +35,7 @@ namespace JJBAMod.Survivors.Pucci.Components
 
         void Start()
         {
-            float radius = 25f;
+            float radius = PucciStaticValues.gravityRadius;
             holder = new GameObject("PucciGravityVisual");
             edge = Line(FX.Band, 0.9f);
             inner = Line(FX.Streak, 0.5f);
@@ -123,7 +123,7 @@ namespace JJBAMod.Survivors.Pucci.Components
             Vector3 center = body.footPosition;
             holder.transform.position = center;
 
-            float radius = 25f;
+            float radius = PucciStaticValues.gravityRadius;
             groundTimer -= deltaTime;
             bool remeasure = groundTimer <= 0f;
             if (remeasure) groundTimer = 0.15f;

@@ -11,7 +11,7 @@ namespace JJBAMod.Survivors.Pucci.Components
     {
         static float Duration
         {
-            get { return 8f; }
+            get { return PucciStaticValues.resetDuration; }
         }
 
         public static void Begin(bool server)

@@ -24,7 +24,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             StartAimMode(duration + 1f, false);
             PlayAnimation("Gesture, Override", "DiscThrow", "ThrowBomb.playbackRate", duration);
             GetComponent<StandUser>()?.PlayStandAnimation("Throw", 0.05f);
-            Util.PlaySound("Play_Pucci_Disc", gameObject);
+            Util.PlaySound(PucciSounds.discThrow, gameObject);
         }
 
         public override void FixedUpdate()
@@ -61,7 +61,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                     position = origin,
                     rotation = Util.QuaternionSafeLookRotation(forward),
                     owner = gameObject,
-                    damage = 5f * damageStat,
+                    damage = PucciStaticValues.rockDamageCoefficient * damageStat,
                     force = 1500f,
                     crit = RollCrit(),
                     damageTypeOverride = DamageTypeCombo.GenericSecondary,
@@ -70,7 +70,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             }
 
             // stage 2 and up fans out three discs, otherwise one
-            int count = evo && evo.Stage >= 2 ? 3 : 1;
+            int count = evo && evo.Stage >= 2 ? PucciStaticValues.madeInHeavenDiscs : 1;
 
             for (int i = 0; i < count; i++)
             {
@@ -81,7 +81,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                     position = origin,
                     rotation = Util.QuaternionSafeLookRotation(Quaternion.AngleAxis(yaw, Vector3.up) * forward),
                     owner = gameObject,
-                    damage = 3f * damageStat,
+                    damage = PucciStaticValues.discDamageCoefficient * damageStat,
                     force = 200f,
                     crit = RollCrit(),
                     damageTypeOverride = DamageTypeCombo.GenericSecondary,

@@ -58,7 +58,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
 
         protected override Segment[] Segments => stageSegments[Stage];
         protected override StandCinematic.Track Track => track;
-        protected override string TitleToken => "TELTELIX_PUCCI_" + titles[Stage];
+        protected override string TitleToken => PucciSurvivor.PUCCI_PREFIX + titles[Stage];
         protected override Color TitleColor => colors[Stage];
 
         protected override void OnCutsceneStart()

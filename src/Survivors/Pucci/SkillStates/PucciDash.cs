@@ -49,11 +49,11 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             }
 
             PlayAnimation("FullBody, Override", "Roll", "Roll.playbackRate", duration);
-            Util.PlaySound("Play_Pucci_Dash", gameObject);
+            Util.PlaySound(PucciSounds.dash, gameObject);
 
             if (standUser)
             {
-                standUser.UseStand(18f);
+                standUser.UseStand(PucciStaticValues.dashStandCost);
                 standUser.BeginAction(forwardDirection, 2.2f, duration);
                 standUser.PlayStandAnimation("Dash");
             }
@@ -67,7 +67,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                     attacker = gameObject,
                     inflictor = gameObject,
                     teamIndex = GetTeam(),
-                    damage = 3.5f * damageStat,
+                    damage = PucciStaticValues.dashDamageCoefficient * damageStat,
                     procCoefficient = 1f,
                     hitEffectPrefab = SharedEffects.punchHitImpactEffect,
                     forceVector = forwardDirection * 1200f + Vector3.up * 300f,
@@ -90,7 +90,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
 
                 // The blink ends cleanly against anything in the way.
                 dashStart = characterBody.footPosition;
-                float reach = 24f;
+                float reach = PucciStaticValues.slashDistance;
                 if (Physics.SphereCast(characterBody.corePosition, 0.5f, forwardDirection,
                         out RaycastHit hit, reach, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                     reach = Mathf.Max(0f, hit.distance - 1f);
@@ -105,9 +105,9 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             }
 
             if (standUser)
-                standUser.UseStand(18f);
+                standUser.UseStand(PucciStaticValues.dashStandCost);
 
-            Util.PlaySound("Play_Pucci_MiHDash", gameObject);
+            Util.PlaySound(PucciSounds.madeInHeavenDash, gameObject);
 
             if (PucciFX.heavenFlash)
             {
@@ -145,7 +145,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             TeamIndex team = GetTeam();
 
             Collider[] hits = Physics.OverlapCapsule(
-                dashStart + Vector3.up, dashEnd + Vector3.up, 3.5f,
+                dashStart + Vector3.up, dashEnd + Vector3.up, PucciStaticValues.slashRadius,
                 LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide);
 
             foreach (Collider col in hits)
@@ -158,13 +158,13 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                     continue;
 
                 // Every stroke is its own hit — each one that lands procs, until the target falls.
-                for (int k = 0; k < 4 && health.alive; k++)
+                for (int k = 0; k < PucciStaticValues.slashHits && health.alive; k++)
                 {
                     DamageInfo info = new DamageInfo
                     {
                         attacker = gameObject,
                         inflictor = gameObject,
-                        damage = 2.2f * damageStat,
+                        damage = PucciStaticValues.slashDamageCoefficient * damageStat,
                         crit = RollCrit(),
                         position = health.body.corePosition,
                         procCoefficient = 1f,

@@ -23,7 +23,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
         {
             standUser = GetComponent<StandUser>();
 
-            float standCost = 4f / Mathf.Max(characterBody.attackSpeed, 0.1f);
+            float standCost = PucciStaticValues.punchStandCost / Mathf.Max(characterBody.attackSpeed, 0.1f);
 
             if (isAuthority)
             {
@@ -54,7 +54,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             if (useStand)
             {
                 // The strength and the weight are Whitesnake's.
-                damageCoefficient = 2.5f;
+                damageCoefficient = PucciStaticValues.punchDamageCoefficient;
                 hitStopDuration = 0f;
                 aimUser = false;
                 pushForce = 300f;
@@ -69,7 +69,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             else
             {
                 // Pucci's own arm.
-                damageCoefficient = 1.2f;
+                damageCoefficient = PucciStaticValues.pucciPunchDamageCoefficient;
                 hitStopDuration = 0.012f;
                 pushForce = 150f;
                 baseDuration = 0.9f;

@@ -30,7 +30,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             target = tracker ? tracker.GetTrackingTarget() : null;
 
             if (standUser && stage < 2)
-                standUser.UseStand(25f);
+                standUser.UseStand(PucciStaticValues.standSpecialCost);
 
             Util.PlaySound(PucciSounds.standSpecial[stage], gameObject);
 
@@ -58,7 +58,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                     if (NetworkServer.active)
                     {
                         int level = characterBody.GetBuffCount(PucciAssets.accelerationBuff) + 1;
-                        PucciAcceleration.ServerSetLevel(characterBody, level > 3 ? 0 : level);
+                        PucciAcceleration.ServerSetLevel(characterBody, level > PucciStaticValues.accelerationMaxLevel ? 0 : level);
                     }
                     if (characterBody.hasEffectiveAuthority)
                         PucciWhiteFlash.Show(0.25f, 0.5f);
@@ -125,11 +125,11 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             // they take a stunning hit instead.
             if (victim.isChampion || victim.isPlayerControlled || !victim.master)
             {
-                Damage(victim, 10f * damageStat, DamageType.Stun1s);
+                Damage(victim, PucciStaticValues.commandDiscBossDamageCoefficient * damageStat, DamageType.Stun1s);
                 return;
             }
 
-            CommandedByDisc.Apply(victim, GetTeam(), 12f);
+            CommandedByDisc.Apply(victim, GetTeam(), PucciStaticValues.commandDiscDuration);
         }
 
         private void SurfaceInversion()
@@ -139,11 +139,11 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                 return;
 
             // Champions take a smaller share of their health.
-            float pct = victim.isChampion ? 0.06f : 0.25f;
-            float damage = 5f * damageStat + victim.healthComponent.fullCombinedHealth * pct;
+            float pct = victim.isChampion ? PucciStaticValues.inversionBossHealthShare : PucciStaticValues.inversionHealthShare;
+            float damage = PucciStaticValues.inversionTouchDamageCoefficient * damageStat + victim.healthComponent.fullCombinedHealth * pct;
             Damage(victim, damage, DamageType.BleedOnHit);
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < PucciStaticValues.inversionBleedStacks; i++)
                 DotController.InflictDot(victim.gameObject, gameObject,
                     victim.mainHurtBox, DotController.DotIndex.Bleed, 4f);
 

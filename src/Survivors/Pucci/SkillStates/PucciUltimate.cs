@@ -32,7 +32,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             StandUser stand = GetComponent<StandUser>();
             if (stand)
             {
-                stand.UseStand(40f);
+                stand.UseStand(PucciStaticValues.ultimateStandCost);
                 stand.BeginAction(GetAimRay().direction, 1.5f, baseDuration);
                 stand.PlayStandAnimation("Ultimate");
             }
@@ -43,7 +43,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             if (stage >= 2)
             {
                 PucciWhiteFlash.Show(0.6f, 0.8f);
-                Util.PlaySound("Play_Pucci_UniverseReset", gameObject);
+                Util.PlaySound(PucciSounds.universeReset, gameObject);
                 PucciUniverseReset.Begin(NetworkServer.active);
             }
 
@@ -64,7 +64,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             {
                 fired = true;
                 if (stage == 1)
-                    PucciGravityVisual.Begin(characterBody, 8f);
+                    PucciGravityVisual.Begin(characterBody, PucciStaticValues.gravityDuration);
                 if (NetworkServer.active)
                     Fire();
             }
@@ -86,19 +86,19 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
             {
                 case 0:
                     // Hallucination — nearby enemies are slowed and crippled while he cloaks.
-                    foreach (CharacterBody body in EnemiesWithin(30f))
+                    foreach (CharacterBody body in EnemiesWithin(PucciStaticValues.hallucinationRadius))
                     {
-                        body.AddTimedBuff(RoR2Content.Buffs.Slow80, 6f);
-                        body.AddTimedBuff(RoR2Content.Buffs.Cripple, 6f);
+                        body.AddTimedBuff(RoR2Content.Buffs.Slow80, PucciStaticValues.hallucinationDuration);
+                        body.AddTimedBuff(RoR2Content.Buffs.Cripple, PucciStaticValues.hallucinationDuration);
                     }
-                    characterBody.AddTimedBuff(RoR2Content.Buffs.Cloak, 6f);
-                    characterBody.AddTimedBuff(RoR2Content.Buffs.CloakSpeed, 6f);
-                    Effect(PucciAssets.hallucinationEffect, 30f);
+                    characterBody.AddTimedBuff(RoR2Content.Buffs.Cloak, PucciStaticValues.hallucinationDuration);
+                    characterBody.AddTimedBuff(RoR2Content.Buffs.CloakSpeed, PucciStaticValues.hallucinationDuration);
+                    Effect(PucciAssets.hallucinationEffect, PucciStaticValues.hallucinationRadius);
                     break;
 
                 case 1:
                     PucciGravityField.Begin(characterBody);
-                    Effect(PucciFX.cMoonBurst, 25f, characterBody.footPosition);
+                    Effect(PucciFX.cMoonBurst, PucciStaticValues.gravityRadius, characterBody.footPosition);
                     break;
 
                 default:
