@@ -56,7 +56,7 @@ namespace JJBAMod.Survivors.Pucci
             discHitSoundEvent = Content.CreateAndAddNetworkSoundEventDef(PucciSounds.discHit);
 
             // Stand models (per-tier).
-            System.String[] modelNames = new[] { "mdlWhiteSnake", "mdlCMoon", "mdlMadeInHeaven" };
+            string[] modelNames = new[] { "mdlWhiteSnake", "mdlCMoon", "mdlMadeInHeaven" };
             for (int i = 0; i < modelNames.Length; i++)
             {
                 standModels[i] = _assetBundle.LoadAsset<GameObject>(modelNames[i]);
@@ -66,10 +66,10 @@ namespace JJBAMod.Survivors.Pucci
                 // MiH gets the heavier 1.35x load-time scaling (kept off the other tiers).
                 if (i == 2)
                 {
-                    foreach (Transform ch in standModels[i].transform)
+                    foreach (Transform child in standModels[i].transform)
                     {
-                        ch.localScale *= 1.35f;
-                        ch.localPosition *= 1.35f;
+                        child.localScale *= 1.35f;
+                        child.localPosition *= 1.35f;
                     }
                 }
             }
@@ -117,11 +117,11 @@ namespace JJBAMod.Survivors.Pucci
             var arm = discProjectilePrefab.GetComponent<RoR2.ApplyTorqueOnStart>();
             if (arm) UnityEngine.Object.DestroyImmediate(arm);
 
-            ProjectileSingleTargetImpact ssti = discProjectilePrefab.AddComponent<ProjectileSingleTargetImpact>();
-            ssti.destroyOnWorld = true;
-            ssti.destroyWhenNotAlive = true;
-            ssti.impactEffect = SharedEffects.punchHitImpactEffect;
-            ssti.enemyHitSound = discHitSoundEvent;
+            ProjectileSingleTargetImpact impact = discProjectilePrefab.AddComponent<ProjectileSingleTargetImpact>();
+            impact.destroyOnWorld = true;
+            impact.destroyWhenNotAlive = true;
+            impact.impactEffect = SharedEffects.punchHitImpactEffect;
+            impact.enemyHitSound = discHitSoundEvent;
 
             Rigidbody rb = discProjectilePrefab.GetComponent<Rigidbody>();
             if (rb)
@@ -157,7 +157,7 @@ namespace JJBAMod.Survivors.Pucci
                 // 2x uniform scale.
                 ghostPrefab.transform.localScale = Vector3.one * 2f;
 
-                ghostPrefab.AddComponent<PucciAssets.Spin>();
+                ghostPrefab.AddComponent<Spin>();
                 pc.ghostPrefab = ghostPrefab;
             }
         }
@@ -171,16 +171,16 @@ namespace JJBAMod.Survivors.Pucci
 
             UnityEngine.Object.DestroyImmediate(rockProjectilePrefab.GetComponent<ProjectileSingleTargetImpact>());
 
-            ProjectileImpactExplosion exp = rockProjectilePrefab.AddComponent<ProjectileImpactExplosion>();
-            exp.blastRadius = PucciStaticValues.rockBlastRadius;
-            exp.blastDamageCoefficient = 1f;
-            exp.blastProcCoefficient = 1f;
-            exp.destroyOnEnemy = true;
-            exp.destroyOnWorld = true;
-            exp.lifetime = 5f;
-            exp.timerAfterImpact = false;
-            exp.falloffModel = BlastAttack.FalloffModel.None;
-            exp.impactEffect = PucciFX.cMoonRockImpact;
+            ProjectileImpactExplosion explosion = rockProjectilePrefab.AddComponent<ProjectileImpactExplosion>();
+            explosion.blastRadius = PucciStaticValues.rockBlastRadius;
+            explosion.blastDamageCoefficient = 1f;
+            explosion.blastProcCoefficient = 1f;
+            explosion.destroyOnEnemy = true;
+            explosion.destroyOnWorld = true;
+            explosion.lifetime = 5f;
+            explosion.timerAfterImpact = false;
+            explosion.falloffModel = BlastAttack.FalloffModel.None;
+            explosion.impactEffect = PucciFX.cMoonRockImpact;
 
             SphereCollider col = rockProjectilePrefab.GetComponent<SphereCollider>();
             if (col) col.radius = 0.8f;
@@ -190,7 +190,7 @@ namespace JJBAMod.Survivors.Pucci
             {
                 simple.desiredForwardSpeed = PucciStaticValues.rockSpeed;
                 // Outlives the explosion's own timer, so a rock that hits nothing still bursts.
-                simple.lifetime = exp.lifetime + 1f;
+                simple.lifetime = explosion.lifetime + 1f;
             }
 
             ProjectileController pc = rockProjectilePrefab.GetComponent<ProjectileController>();

@@ -1,4 +1,5 @@
-namespace JJBAMod.Survivors.Pucci {
+namespace JJBAMod.Survivors.Pucci
+{
     public static class PucciStaticValues
     {
         //the punch

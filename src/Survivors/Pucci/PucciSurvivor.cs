@@ -86,7 +86,7 @@ namespace JJBAMod.Survivors.Pucci
 
         public override GameObject displayPrefab { get; protected set; }
 
-        // stand specials: P0 whitesnake, P1 c-moon, P2 made in heaven
+        // stand specials: 0 White Snake, 1 C-Moon, 2 Made in Heaven
         public static readonly SkillDef[] standSpecialDefs = new SkillDef[3];
         // ultimates, one per stand special
         public static readonly SkillDef[] ultimateDefs = new SkillDef[3];
@@ -329,7 +329,7 @@ namespace JJBAMod.Survivors.Pucci
                         skillNameToken = PUCCI_PREFIX + "ULTIMATE_" + standSpecialNames[j] + "_NAME",
                         skillDescriptionToken = PUCCI_PREFIX + "ULTIMATE_" + standSpecialNames[j] + "_DESCRIPTION",
                         keywordTokens = new[] { "KEYWORD_JJBA_STAND" },
-                        skillIcon = Icon<Sprite>(j == 0 ? "texPucciUltimate" : j == 1 ? "texPucciCMoon" : "texPucciMadeInHeaven", "texSpecialIcon"),
+                        skillIcon = Icon<Sprite>("texPucciMadeInHeaven", "texSpecialIcon"),
                         activationState = new EntityStates.SerializableEntityStateType(typeof(PucciUltimate)),
                         activationStateMachineName = "Weapon2",
                         interruptPriority = InterruptPriority.Skill,

@@ -125,8 +125,8 @@ namespace JJBAMod.Survivors.Pucci.Components
             shownStage = stage;
 
             // A stage without its own model keeps the current one
-            var present = PucciAssets.standModels[stage];
-            if (present) standUser.SetStandModel(present);
+            var model = PucciAssets.standModels[stage];
+            if (model) standUser.SetStandModel(model);
             standUser.StandColor = PucciFX.standColors[stage];
 
             // C-Moon does not dash while sprinting.

@@ -32,30 +32,30 @@ namespace JJBAMod.Survivors.Pucci.Components
             tick -= Time.fixedDeltaTime;
             bool damageTick = tick <= 0f;
             if (damageTick) tick = 1f;
-            foreach (var hurt in PucciPowers.EnemiesWithin(body, PucciStaticValues.gravityRadius))
+            foreach (var enemy in PucciPowers.EnemiesWithin(body, PucciStaticValues.gravityRadius))
             {
-                if (hurt.characterMotor)
+                if (enemy.characterMotor)
                 {
                     // Airborne victims are hauled down. Grounded ones are only slowed, or the field
                     // would pin them to whatever surface they stood on.
-                    if (!hurt.characterMotor.isGrounded)
-                        hurt.characterMotor.velocity = new Vector3(
-                            hurt.characterMotor.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
-                            hurt.characterMotor.velocity.z * 0.5f);
+                    if (!enemy.characterMotor.isGrounded)
+                        enemy.characterMotor.velocity = new Vector3(
+                            enemy.characterMotor.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
+                            enemy.characterMotor.velocity.z * 0.5f);
                 }
-                else if (hurt.rigidbody) hurt.rigidbody.velocity = new Vector3(
-                    hurt.rigidbody.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
-                    hurt.rigidbody.velocity.z * 0.5f);
+                else if (enemy.rigidbody) enemy.rigidbody.velocity = new Vector3(
+                    enemy.rigidbody.velocity.x * 0.5f, -PucciStaticValues.gravityPull,
+                    enemy.rigidbody.velocity.z * 0.5f);
                 if (damageTick)
                 {
-                    hurt.AddTimedBuff(RoR2Content.Buffs.Slow80, 1.1f);
-                    hurt.healthComponent.TakeDamage(new DamageInfo
+                    enemy.AddTimedBuff(RoR2Content.Buffs.Slow80, 1.1f);
+                    enemy.healthComponent.TakeDamage(new DamageInfo
                     {
                         attacker = body.gameObject,
                         inflictor = body.gameObject,
                         damage = PucciStaticValues.gravityDamageCoefficientPerSecond * body.damage,
                         crit = body.RollCrit(),
-                        position = hurt.corePosition,
+                        position = enemy.corePosition,
                         force = Vector3.down * 800f,
                         procCoefficient = 0.5f,
                         damageType = DamageTypeCombo.GenericSpecial,

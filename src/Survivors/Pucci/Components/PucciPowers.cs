@@ -9,7 +9,7 @@ namespace JJBAMod.Survivors.Pucci.Components
         //every living body of another team within the radius
         public static List<CharacterBody> EnemiesWithin(CharacterBody body, float radius)
         {
-            System.Collections.Generic.List<CharacterBody> found = new List<CharacterBody>();
+            List<CharacterBody> found = new List<CharacterBody>();
             TeamIndex team = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.Player;
             foreach (CharacterBody other in CharacterBody.readOnlyInstancesList)
             {

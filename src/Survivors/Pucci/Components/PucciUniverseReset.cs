@@ -5,7 +5,7 @@ using UnityEngine.Rendering;
 
 namespace JJBAMod.Survivors.Pucci.Components
 {
-    //the u no ac rush: ~8 seconds in which day and night run faster and faster and the
+    //the universe reset: ~8 seconds in which day and night run faster and faster and the
     //universe fades in around the world, and then the loop has been rewound.
     public class PucciUniverseReset : MonoBehaviour
     {

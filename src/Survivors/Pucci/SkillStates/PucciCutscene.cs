@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
 using RoR2;
@@ -71,9 +72,9 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                 body.AddTimedBuff(RoR2Content.Buffs.Nullified, Duration);
         }
 
-        private System.Collections.Generic.List<CharacterBody> EnemiesWithin(float radius)
+        private List<CharacterBody> EnemiesWithin(float radius)
         {
-            System.Collections.Generic.List<CharacterBody> found = new System.Collections.Generic.List<CharacterBody>();
+            List<CharacterBody> found = new List<CharacterBody>();
             TeamIndex team = GetTeam();
             foreach (CharacterBody body in CharacterBody.readOnlyInstancesList)
                 if (body && body.healthComponent && body.healthComponent.alive

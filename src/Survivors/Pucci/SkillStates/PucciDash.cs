@@ -9,7 +9,7 @@ using JJBAMod.Survivors.Pucci.Components;
 
 namespace JJBAMod.Survivors.Pucci.SkillStates
 {
-    /// <summary>M2 — a body dash. At Stage 2+ it becomes a bound through the distance.</summary>
+    /// <summary>M3 — a body dash. At Stage 2+ it becomes a bound through the distance.</summary>
     public class PucciDash : BaseSkillState
     {
         public static float duration = 0.45f;

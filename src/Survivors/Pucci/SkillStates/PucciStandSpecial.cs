@@ -8,7 +8,7 @@ using JJBAMod.Survivors.Pucci.Components;
 namespace JJBAMod.Survivors.Pucci.SkillStates
 {
     /// <summary>
-    /// Special — changes per evolution stage:
+    /// Stand special — changes per evolution stage:
     /// 0 command disc, 1 surface inversion, 2+ acceleration.
     /// </summary>
     public class PucciStandSpecial : BaseSkillState
@@ -190,11 +190,11 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
                 existing.remaining = Mathf.Max(existing.remaining, duration);
                 return;
             }
-            CommandedByDisc lockdown = victim.gameObject.AddComponent<CommandedByDisc>();
-            lockdown.body = victim;
-            lockdown.originalTeam = victim.teamComponent.teamIndex;
+            CommandedByDisc commanded = victim.gameObject.AddComponent<CommandedByDisc>();
+            commanded.body = victim;
+            commanded.originalTeam = victim.teamComponent.teamIndex;
             SetTeam(victim, team);
-            lockdown.remaining = duration;
+            commanded.remaining = duration;
         }
 
         private static void SetTeam(CharacterBody body, TeamIndex team)

@@ -17,11 +17,6 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
         private int stage;
         private bool fired;
 
-        private int Stage
-        {
-            get { return this.stage; }
-        }
-
         public override void OnEnter()
         {
             base.OnEnter();
@@ -82,7 +77,7 @@ namespace JJBAMod.Survivors.Pucci.SkillStates
 
         private void Fire()
         {
-            switch (Stage)
+            switch (stage)
             {
                 case 0:
                     // Hallucination — nearby enemies are slowed and crippled while he cloaks.
