@@ -5,7 +5,7 @@ namespace JJBAMod.Survivors.Pucci
     {
         public static void Init()
         {
-            string token = "TELTELIX_PUCCI_";
+            string token = PucciSurvivor.PUCCI_PREFIX;
 
             string description =
                 "Enrico Pucci and White Snake, the stand that evolves on his way to heaven." +
